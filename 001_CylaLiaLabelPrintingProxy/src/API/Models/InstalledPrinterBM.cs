@@ -1,0 +1,102 @@
+using CylaLia.LabelPrintingProxy.Core;
+using CylaLia.LabelPrintingProxy.Core.tools;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace CylaLia.LabelPrintingProxy.API.Models
+{
+    public class InstalledPrinterBM
+    {
+        private LabelPrinting.Drivers.IDriver driver;
+
+        private void ExecTestPrinter(string PrinterCode, object p)
+        {
+            InstalledPrinterBM printer = new InstalledPrinterBM();
+            printer.AssignADriver(driver, null);
+
+            var parameters = new LabelPrinting.Drivers.RunParameters
+            {
+                StringPar1 = "Test"
+            };
+
+            string DriversPath = Path.Combine(Directory.GetParent(LabelPrinting.Core.SingletonBaseClass<LabelPrinting.API.DriverManager>.Instance.DriversPath).FullName, "Reports");
+            var file = System.Text.Encoding.ASCII.GetBytes(Path.Combine(DriversPath, driver.TestReportFile));
+
+            var reportFile = new LabelPrinting.Drivers.Report
+            {
+                ReportFile = file,
+                ReportName = "TestReport"
+            };
+
+            try
+            {
+                var ea = printer.Print(PrinterCode, parameters, reportFile, driver.DriverSettings);
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        public LabelPrinting.Drivers.PrintResult Print(string printercode, LabelPrinting.Drivers.RunParameters parameters, LabelPrinting.Drivers.Report reportfile, IList<LabelPrinting.Drivers.IDriverProperty> dpList = null)
+        {
+                if (driver == null)
+                {
+                    LabelPrinting.Drivers.PrintResult result = new LabelPrinting.Drivers.PrintResult();
+                    result.AddError(1, "Driver not found");
+                    SingletonBaseClass<PrintingServiceLog>.Instance.Logger.Trace("Driver not found");
+                    return result;
+                }
+
+                var a = System.Text.Encoding.UTF8.GetString(reportfile.ReportFile);
+
+                SingletonBaseClass<PrintingServiceLog>.Instance.Logger.Trace($"Execute Driver.Print. Report file: {a}, Printer: {printercode}, FileExists {File.Exists(a)}");
+
+                if (parameters.RequestId == -1)
+                {
+                    ExecTestPrinter(parameters.PrinterCode, null);
+                    return new LabelPrinting.Drivers.PrintResult();
+                }
+
+                if (dpList == null)
+                    return driver.Print(reportfile, parameters);
+                return driver.Print(reportfile, parameters, dpList);
+           
+        }
+
+        public LabelPrinting.Drivers.PrintResult Print(string printercode, LabelPrinting.Drivers.RunParameters parameters, LabelPrinting.Drivers.Report reportfile, List<KeyValuePair<string, string>> repParameters, string connection)
+        {
+            if (driver == null)
+            {
+                LabelPrinting.Drivers.PrintResult result = new LabelPrinting.Drivers.PrintResult();
+                result.AddError(1, "Driver not found");
+                SingletonBaseClass<PrintingServiceLog>.Instance.Logger.Trace("Driver not found");
+                return result;
+            }
+
+            var a = System.Text.Encoding.UTF8.GetString(reportfile.ReportFile);
+
+            SingletonBaseClass<PrintingServiceLog>.Instance.Logger.Trace($"Execute Driver.Print. SAP Report file: {a}, Printer: {printercode}, FileExists {File.Exists(a)}");
+
+            var conn = License.Data.Tools.CryptorEngine.Decrypt(connection, "", true);
+
+            return driver.Print(reportfile, parameters, repParameters, conn);
+        }
+
+        public void AssignADriver(LabelPrinting.Drivers.IDriver driver, Dictionary<string, object> driverSettings)
+        {
+            this.driver = driver;
+
+            if (driverSettings != null)
+            {
+                foreach (var pair in driverSettings)
+                {
+                    var driverProperty = this.driver.DriverSettings.FirstOrDefault(k => k.ParameterName.Equals(pair.Key, StringComparison.CurrentCultureIgnoreCase));
+                    if (driverProperty != null)
+                        driverProperty.Value = pair.Value;
+                }
+            }
+        }
+    }
+}

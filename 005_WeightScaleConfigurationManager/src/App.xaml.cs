@@ -1,0 +1,6 @@
+using System.Windows;
+
+namespace WeightScaleConfigurationManager {
+    public partial class App : Application {
+    }
+}
