@@ -18,6 +18,7 @@ namespace CylaLia.LabelPrintingProxy.API.Models
 
             var parameters = new LabelPrinting.Drivers.RunParameters
             {
+                PrinterCode = PrinterCode,
                 StringPar1 = "Test"
             };
 
@@ -84,7 +85,7 @@ namespace CylaLia.LabelPrintingProxy.API.Models
             return driver.Print(reportfile, parameters, repParameters, conn);
         }
 
-        public void AssignADriver(LabelPrinting.Drivers.IDriver driver, Dictionary<string, object> driverSettings)
+        public void AssignADriver(LabelPrinting.Drivers.IDriver driver, Dictionary<string, object> driverSettings = null)
         {
             this.driver = driver;
 

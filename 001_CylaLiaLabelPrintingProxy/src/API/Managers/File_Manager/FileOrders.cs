@@ -110,7 +110,7 @@ namespace CylaLia.LabelPrintingProxy.API.Managers.File_Manager
                         }
                         catch (Exception ex)
                         {
-                            CylaLia.LabelPrinting.Core.SingletonBaseClass<CylaLia.LabelPrinting.Core.PrintingServiceLog>.Instance.Logger.Error(CylaLia.LabelPrinting.Core.SingletonBaseClass<CylaLia.LabelPrinting.Core.PrintingServiceLog>.Instance.PrepareStatement(ex, "Error DeSerialize"));
+                            CylaLia.LabelPrinting.Core.SingletonBaseClass<CylaLia.LabelPrintingProxy.Core.PrintingServiceLog>.Instance.Logger.Error(CylaLia.LabelPrinting.Core.SingletonBaseClass<CylaLia.LabelPrintingProxy.Core.PrintingServiceLog>.Instance.PrepareStatement(ex, "Error DeSerialize"));
                         }
 
                     }

@@ -16,7 +16,7 @@ namespace CylaLia.LabelPrintingProxy.API.Managers.Print_Managers
         private ConcurrentDictionary<string, InstalledPrinterBM> Printers;
         private ConcurrentDictionary<string, string> PrinterCodeToName;
         public string ConfDirectoryPathConfig => Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\CylaLia\CT Label Proxy Printing" + @"\Config";
-        public string ConfDirectoryPath => Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\CylaLia\WeightScaleConfig" + @"\";
+        public static string ConfDirectoryPath => Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\CylaLia\WeightScaleConfig" + @"\";
 
         private List<PrinterConfig> GetPrintersFromConfig(List<Tuple<string, string, string, Dictionary<string, object>>> printers)
         {
