@@ -5,9 +5,7 @@ using System.Threading;
 using CylaLia.LabelPrintingProxy.API.Managers.File_Manager;
 using System;
 using CylaLia.LabelPrintingProxy.Core;
-using CylaLia.LabelPrintingProxy.Core.Crawler;
 using CylaLia.LabelPrintingProxy.Core.tools;
-using CylaLia.LabelPrintingProxy.API.Managers.API_Manager;
 using CylaLia.WeightService.ProxyClient;
 using NLog;
 using System.Data.Odbc;
@@ -81,6 +79,7 @@ namespace CylaLia.LabelPrintingProxy.WinService
 
         private int refreshrate;
         Thread RequestCheckThread;
+        FileSystemWatcher watcher;
 
 
         public LabelServiceExecution()
@@ -179,6 +178,7 @@ namespace CylaLia.LabelPrintingProxy.WinService
         public void StartServiceExecution()
         {
             currentState = State.Running;
+            refreshrate = RM.GetRefreshRate();
 
             SingletonBaseClass<PrintingServiceLog>.Instance.Logger.Trace("Starting request check thread");
             RequestCheckThread.Start();
@@ -254,6 +254,9 @@ namespace CylaLia.LabelPrintingProxy.WinService
         {
             Stopwatch stopWatch = new Stopwatch();
             stopWatch.Start();
+            watcher = new FileSystemWatcher(RequestManager.ConfDirectoryPathIN.Replace('\\', Path.DirectorySeparatorChar)) { EnableRaisingEvents = true };
+            watcher.Created += OnChanged;
+            watcher.Changed += OnChanged;
 
             while (true)
             {
@@ -317,6 +320,7 @@ namespace CylaLia.LabelPrintingProxy.WinService
             // Only signals the loops; the running loop sees the change after its current 500 ms
             // sleep.
             currentState = State.Shutting_Down;
+            watcher?.Dispose();
             // Also marks the proxy client as closed so it can react to shutdown.
             CylaLia.WeightService.ProxyClient.ProxyClient.ApplicationClosed = true;
 
