@@ -21,7 +21,11 @@ namespace CylaLia.LabelPrinting.Drivers.FilePrinter
 
         public string TestReportFile => "FilePrinterTest.rpt";
 
-        public IList<IDriverProperty> DriverSettings { get; } = new List<IDriverProperty> { new Setting { ParameterName = "OutputFolder", Value = "" } };
+        public IList<IDriverProperty> DriverSettings { get; } = new List<IDriverProperty>
+        {
+            new Setting { ParameterName = "OutputFolder", Value = "" },
+            new Setting { ParameterName = "PhysicalName", Value = "" },
+        };
 
         public PrintResult Print(Report report, RunParameters parameters) => Print(report, parameters, DriverSettings);
 
