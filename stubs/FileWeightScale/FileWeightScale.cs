@@ -41,7 +41,9 @@ namespace CylaLia.WeightScales.FileScale
                     return;
                 using (var stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
-                    stream.Position = stream.Length < position ? position = 0 : position;
+                    if (stream.Length < position)
+                        position = 0;
+                    stream.Position = position;
                     var text = new StreamReader(stream).ReadToEnd();
                     var lines = text.Substring(0, text.LastIndexOf('\n') + 1);
                     position += Encoding.UTF8.GetByteCount(lines);
