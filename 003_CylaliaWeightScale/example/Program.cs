@@ -29,8 +29,10 @@ namespace WeightScaleExample
             var done = new ManualResetEvent(false);
             manager.AddEvent(weight =>
             {
-                Console.WriteLine(weight);
-                if (Interlocked.Increment(ref count) >= readings)
+                int n = Interlocked.Increment(ref count);
+                if (n <= readings)
+                    Console.WriteLine(weight);
+                if (n == readings)
                     done.Set();
             });
             manager.ChangeWeightScale(device.deviceID, device.settings);
