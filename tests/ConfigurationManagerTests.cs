@@ -22,6 +22,9 @@ namespace Tests
 
             configuration.WebAddress = "https://scales:9000";
             Assert.Equal("https://scales:9000", configuration.WebAddress);
+
+            configuration.WebAddress = "https://scales";
+            Assert.Equal("https://scales:8080", configuration.WebAddress);
         }
 
         [Fact]

@@ -1,6 +1,13 @@
+using CylaLia.LabelPrinting.Drivers;
 using CylaLia.LabelPrintingProxy.API.Managers.File_Manager;
+using CylaLia.LabelPrintingProxy.API.Managers.Print_Managers;
+using CylaLia.LabelPrintingProxy.Core;
 using CylaLia.License.Data.Tools;
+using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Text;
 using Xunit;
 
 namespace Tests
@@ -89,6 +96,56 @@ namespace Tests
             Assert.Contains("RequestId=16", Orders.Printed(output));
             Orders.WaitFor(() => File.Exists(Orders.Out("F_Run.da1")));
             Assert.True(File.Exists(Orders.In("E_Run.da1")));
+        }
+
+        [Fact]
+        public void APrinterAfterOneWhoseDriverIsMissingStillPrints()
+        {
+            var output = Orders.Reset();
+            Orders.Write("G", 17);
+            var printers = Orders.Printers(output);
+            printers.Insert(0, Tuple.Create("P0", "New", ".dll", new Dictionary<string, object>()));
+            var rm = new RequestManager(printers);
+
+            rm.QueryRequests();
+            Orders.ProcessAll(rm);
+
+            Assert.Contains("RequestId=17", Orders.Printed(output));
+        }
+
+        class RequestManagerWhosePrintingThrows : RequestManager
+        {
+            public RequestManagerWhosePrintingThrows() : base(Orders.Printers(Path.GetTempPath())) { PM = null; }
+        }
+
+        [Fact]
+        public void AnOrderWhosePrintingThrowsIsStillMovedToOut()
+        {
+            Orders.Reset();
+            Orders.Write("H", 18);
+            var rm = new RequestManagerWhosePrintingThrows();
+
+            rm.QueryRequests();
+            Orders.ProcessAll(rm);
+
+            Orders.WaitFor(() => File.Exists(Orders.Out("H_Rep.dat")) && File.Exists(Orders.Out("H_Run.da1")));
+        }
+
+        [Fact]
+        public void EveryJobThatFailsGetsAFailedResult()
+        {
+            var blocked = Path.GetTempFileName();
+            var pm = new PrintingManager(Orders.Printers(Path.Combine(blocked, "prints")));
+            var report = new Report { ReportFile = Encoding.UTF8.GetBytes(Path.Combine(RequestManager.ConfDirectoryReports, Orders.TestReport)), ReportName = "Label" };
+
+            var testPage = pm.SetToPrint(new[] { new Result("T1", "P1", report, new RunParameters { RequestId = -1 }) });
+            var noReportFile = pm.SetToPrint(new[] { new Result("T1", "P1", new Report { ReportName = "Label" }, new RunParameters { RequestId = 19 }) });
+            var unknownPrinter = pm.SetToPrint(new[] { new Result("T1", "P9", report, new RunParameters { RequestId = 20 }) });
+
+            Assert.False(testPage.Single().Sucess);
+            Assert.False(noReportFile.Single().Sucess);
+            Assert.False(unknownPrinter.Single().Sucess);
+            File.Delete(blocked);
         }
     }
 }

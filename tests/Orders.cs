@@ -67,7 +67,7 @@ namespace Tests
         /// <summary>Waits for the single print in the folder and returns its lines.</summary>
         public static string[] Printed(string outputFolder)
         {
-            WaitFor(() => Directory.Exists(outputFolder) && Directory.GetFiles(outputFolder).Length > 0);
+            WaitFor(() => Directory.Exists(outputFolder) && Directory.GetFiles(outputFolder).Any(f => new FileInfo(f).Length > 0));
             return File.ReadAllLines(Directory.GetFiles(outputFolder).Single());
         }
     }

@@ -88,9 +88,18 @@ namespace Cylalia.WeightScale
         internal static List<WeightScale> GetControlers(Assembly pluginAssembly)
         {
             List<WeightScale> result = new List<WeightScale>();
-            // GetTypes throws if any type in the plugin cannot be loaded; that exception reaches
-            // GetAllControlers, which then returns an empty list for every plugin.
-            Type[] types = pluginAssembly.GetTypes();
+            // GetTypes throws if any type in the plugin cannot be loaded; the types that did load
+            // are still used, so the other scales of this and every other plugin are kept.
+            Type[] types;
+            try
+            {
+                types = pluginAssembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException ex)
+            {
+                logger.Log(LogLevel.Error, string.Format("Some types of {0} could not be loaded", pluginAssembly.FullName), ex);
+                types = ex.Types.Where(t => t != null).ToArray();
+            }
             foreach (Type item in types.Where(p => p.IsClass && p.BaseType.IsEquivalentTo(typeof(WeightScale))))
             {
                 result.Add(Initialize(item));

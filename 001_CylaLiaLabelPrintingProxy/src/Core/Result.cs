@@ -47,6 +47,7 @@ namespace CylaLia.LabelPrintingProxy.Core
         {
             Error = true;
             ErrorMessage = errormessage;
+            RunParameters = rp;
         }
 
         public Result()

@@ -494,30 +494,30 @@ namespace WeightScaleConfigurationManager.Models
         private void ExecTestPrinter(object p)
         {
             var localizationName = SelectedPrinter.Name;
-            var installedPrinter = new InstalledPrinterBM();
-
-            // The driver is found by file name: a "Driver" value of "Zpl" looks up "Zpl.dll".
-            var driver = CylaLia.LabelPrinting.Core.SingletonBaseClass<DriverManager>.Instance.GetDriverFromFilename(SelectedPrinter.parameters.Where(q => q.Name.Equals("Driver")).FirstOrDefault().Value + ".dll");
-            installedPrinter.AssignADriver(driver);
-
-            RunParameters par = new RunParameters();
-            par.StringPar1 = "Test";
-
-            // Reports sits beside the drivers folder: drivers in C:\App\Drivers give
-            // C:\App\Reports.
-            var ReportsDir = Path.Combine(Directory.GetParent(SingletonBaseClass<DriverManager>.Instance.DriversPath).FullName, "Reports");
-
-            var reportFile = Encoding.ASCII.GetBytes(Path.Combine(ReportsDir, driver.TestReportFile));
-            Report rp = new Report()
-            {
-                ReportFile = reportFile,
-                ReportName = Path.Combine(ReportsDir,driver.TestReportFile)
-
-
-            };
-
             try
             {
+                var installedPrinter = new InstalledPrinterBM();
+
+                // The driver is found by file name: a "Driver" value of "Zpl" looks up "Zpl.dll".
+                var driver = CylaLia.LabelPrinting.Core.SingletonBaseClass<DriverManager>.Instance.GetDriverFromFilename(SelectedPrinter.parameters.Where(q => q.Name.Equals("Driver")).FirstOrDefault().Value + ".dll");
+                installedPrinter.AssignADriver(driver);
+
+                RunParameters par = new RunParameters();
+                par.StringPar1 = "Test";
+
+                // Reports sits beside the drivers folder: drivers in C:\App\Drivers give
+                // C:\App\Reports.
+                var ReportsDir = Path.Combine(Directory.GetParent(SingletonBaseClass<DriverManager>.Instance.DriversPath).FullName, "Reports");
+
+                var reportFile = Encoding.UTF8.GetBytes(Path.Combine(ReportsDir, driver.TestReportFile));
+                Report rp = new Report()
+                {
+                    ReportFile = reportFile,
+                    ReportName = Path.Combine(ReportsDir,driver.TestReportFile)
+
+
+                };
+
                 PrintResult result;
                 var availableDriverProps = driver.DriverSettings;
 

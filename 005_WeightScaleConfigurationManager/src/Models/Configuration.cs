@@ -22,7 +22,7 @@ namespace WeightScaleConfigurationManager.Models
                 else
                     _webAddress = "http://" + value;
 
-                if (value != null && !value.Contains(":"))
+                if (value != null && !value.Replace("://", "").Contains(":"))
                     _webAddress += ":8080";
 
                 OnPropertyChanged("WebAddress");

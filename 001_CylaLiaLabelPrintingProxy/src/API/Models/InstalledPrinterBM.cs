@@ -11,7 +11,7 @@ namespace CylaLia.LabelPrintingProxy.API.Models
     {
         private LabelPrinting.Drivers.IDriver driver;
 
-        private void ExecTestPrinter(string PrinterCode, object p)
+        private LabelPrinting.Drivers.PrintResult ExecTestPrinter(string PrinterCode, object p)
         {
             InstalledPrinterBM printer = new InstalledPrinterBM();
             printer.AssignADriver(driver, null);
@@ -23,7 +23,7 @@ namespace CylaLia.LabelPrintingProxy.API.Models
             };
 
             string DriversPath = Path.Combine(Directory.GetParent(LabelPrinting.Core.SingletonBaseClass<LabelPrinting.API.DriverManager>.Instance.DriversPath).FullName, "Reports");
-            var file = System.Text.Encoding.ASCII.GetBytes(Path.Combine(DriversPath, driver.TestReportFile));
+            var file = System.Text.Encoding.UTF8.GetBytes(Path.Combine(DriversPath, driver.TestReportFile));
 
             var reportFile = new LabelPrinting.Drivers.Report
             {
@@ -33,10 +33,13 @@ namespace CylaLia.LabelPrintingProxy.API.Models
 
             try
             {
-                var ea = printer.Print(PrinterCode, parameters, reportFile, driver.DriverSettings);
+                return printer.Print(PrinterCode, parameters, reportFile, driver.DriverSettings);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                var result = new LabelPrinting.Drivers.PrintResult();
+                result.AddError(1, ex.Message);
+                return result;
             }
         }
 
@@ -56,8 +59,7 @@ namespace CylaLia.LabelPrintingProxy.API.Models
 
                 if (parameters.RequestId == -1)
                 {
-                    ExecTestPrinter(parameters.PrinterCode, null);
-                    return new LabelPrinting.Drivers.PrintResult();
+                    return ExecTestPrinter(parameters.PrinterCode, null);
                 }
 
                 if (dpList == null)

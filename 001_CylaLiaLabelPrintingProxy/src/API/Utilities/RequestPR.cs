@@ -51,7 +51,7 @@ namespace CylaLia.LabelPrintingProxy.API.Utilities
             var numberOfReportsString = string.Format("{0}\\{1}", NumberOfTemplatesPrinterSuccessfully, NumberOfTemplatesNotPrinter);
             var requestString = RequestBM.GetRequestString();
 
-            return string.Format("{0};{1};{2};{3};{4};{5};{6};{7}", "", RequestBM.TDT.RequestId, dateTimeString, NumberOfTemplatesGoingToPrint, ProcessedTime, numberOfReportsString, PrintingInSeconds, RequestInSeconds, requestString);
+            return string.Format("{0};{1};{2};{3};{4};{5};{6};{7};{8}", "", RequestBM.TDT.RequestId, dateTimeString, NumberOfTemplatesGoingToPrint, ProcessedTime, numberOfReportsString, PrintingInSeconds, RequestInSeconds, requestString);
         }
     }
 }

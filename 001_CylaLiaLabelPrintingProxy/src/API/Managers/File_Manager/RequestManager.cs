@@ -53,7 +53,7 @@ namespace CylaLia.LabelPrintingProxy.API.Managers.File_Manager
         /// <summary>
         /// The first pass copies every file with overwrite. The second pass copies the same list
         /// without overwrite, so each file already exists and throws an IOException, which is
-        /// printed and skipped. Any other failure ends the copy silently.
+        /// printed and skipped. Any other failure is logged and ends the copy.
         /// </summary>
         public static void CopyFiles(string sourceDir, string backupDir)
         {
@@ -84,8 +84,9 @@ namespace CylaLia.LabelPrintingProxy.API.Managers.File_Manager
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                CylaLia.LabelPrintingProxy.Core.tools.SingletonBaseClass<CylaLia.LabelPrintingProxy.Core.PrintingServiceLog>.Instance.Logger.Error(CylaLia.LabelPrintingProxy.Core.tools.SingletonBaseClass<CylaLia.LabelPrintingProxy.Core.PrintingServiceLog>.Instance.PrepareStatement(ex, string.Format("Error while copying reports from {0} to {1} ", sourceDir, backupDir)));
                 return;
             }
         }
@@ -302,8 +303,6 @@ namespace CylaLia.LabelPrintingProxy.API.Managers.File_Manager
                         processrequeststarted = request.timer.ElapsedMilliseconds / 1000;
                         Stopwatch timerr = new Stopwatch();
                         timerr.Start();
-                        timerr.Stop();
-                        request.ProcessedTime = (int)timerr.ElapsedMilliseconds / 1000;
                         
                         IList<LabelPrinting.Drivers.PrintResult> response = new List<LabelPrinting.Drivers.PrintResult>();
                         // Results flagged with Error are never sent to a printer.
@@ -311,22 +310,22 @@ namespace CylaLia.LabelPrintingProxy.API.Managers.File_Manager
 
                         request.NumberOfTemplatesGoingToPrint = toBePrinted.Count;
 
-                        if (toBePrinted.Count > 0)
-                        {
-                            Stopwatch timerr2 = new Stopwatch();
-                            timerr2.Start();
-                            //This stopwatch is used just to test how long does it take to communicate with eternal programm(m.e. printer server).
-                            response = PM.SetToPrint(toBePrinted);
-                            timerr2.Stop();
-                            request.PrintingInSeconds = (int)timerr2.ElapsedMilliseconds / 1000;
-
-                            foreach (var item in response)
-                                if (!item.Sucess)
-                                    request.NumberOfTemplatesNotPrinter++;
-                        }
-
                         try
                         {
+                            if (toBePrinted.Count > 0)
+                            {
+                                Stopwatch timerr2 = new Stopwatch();
+                                timerr2.Start();
+                                //This stopwatch is used just to test how long does it take to communicate with eternal programm(m.e. printer server).
+                                response = PM.SetToPrint(toBePrinted);
+                                timerr2.Stop();
+                                request.PrintingInSeconds = (int)timerr2.ElapsedMilliseconds / 1000;
+
+                                foreach (var item in response)
+                                    if (!item.Sucess)
+                                        request.NumberOfTemplatesNotPrinter++;
+                            }
+
                             LabelPrinting.Drivers.PrintResult result = response.LastOrDefault(c => c.Sucess == false);
                         }
                         catch (Exception ex)
@@ -336,7 +335,8 @@ namespace CylaLia.LabelPrintingProxy.API.Managers.File_Manager
                         finally
                         {
                             MoveFilesToOut(request);
-                            
+                            timerr.Stop();
+                            request.ProcessedTime = (int)timerr.ElapsedMilliseconds / 1000;
                             ThreadFinished(request);
                         }
                     }

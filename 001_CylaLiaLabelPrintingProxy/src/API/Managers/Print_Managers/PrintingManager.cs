@@ -51,7 +51,14 @@ namespace CylaLia.LabelPrintingProxy.API.Managers.Print_Managers
             {
                 SingletonBaseClass<PrintingServiceLog>.Instance.Logger.Trace(SingletonBaseClass<PrintingServiceLog>.Instance.PrepareTraceStatement("Initializing System Printers...", "SysPrinters Init"));
                 systemPrinters = new SystemPrinters();
-                systemPrinters.InitializeSystemPrinters();
+                try
+                {
+                    systemPrinters.InitializeSystemPrinters();
+                }
+                catch (Exception ex)
+                {
+                    SingletonBaseClass<PrintingServiceLog>.Instance.Logger.Error(SingletonBaseClass<PrintingServiceLog>.Instance.PrepareStatement(ex, "An error ocurred while initializing system printers"));
+                }
                 SingletonBaseClass<PrintingServiceLog>.Instance.Logger.Trace(SingletonBaseClass<PrintingServiceLog>.Instance.PrepareTraceStatement("Initializing Drivers and Printers...", "Driver Init"));
 
                 Printers = new ConcurrentDictionary<string, InstalledPrinterBM>();
@@ -61,7 +68,14 @@ namespace CylaLia.LabelPrintingProxy.API.Managers.Print_Managers
                 foreach (var printer in printers)
                 {
                     InstalledPrinterBM temp = new InstalledPrinterBM();
-                    temp.AssignADriver(LabelPrinting.Core.SingletonBaseClass<LabelPrinting.API.DriverManager>.Instance.GetDriverFromFilename(printer.PrinterDriverName), printer.parameters);
+                    try
+                    {
+                        temp.AssignADriver(LabelPrinting.Core.SingletonBaseClass<LabelPrinting.API.DriverManager>.Instance.GetDriverFromFilename(printer.PrinterDriverName), printer.parameters);
+                    }
+                    catch (Exception ex)
+                    {
+                        SingletonBaseClass<PrintingServiceLog>.Instance.Logger.Error(SingletonBaseClass<PrintingServiceLog>.Instance.PrepareStatement(ex, "An error ocurred while loading the driver of printer " + printer.PrinterCode));
+                    }
                     Printers.TryAdd(printer.PrinterCode, temp);
                     PrinterCodeToName.TryAdd(printer.PrinterCode, printer.PhysicalName);
                 }
@@ -103,6 +117,12 @@ namespace CylaLia.LabelPrintingProxy.API.Managers.Print_Managers
                 catch (Exception ex)
                 {
                     SingletonBaseClass<PrintingServiceLog>.Instance.Logger.Error(SingletonBaseClass<PrintingServiceLog>.Instance.PrepareStatement(ex, "Error setting to print"));
+                    var failed = new LabelPrinting.Drivers.PrintResult();
+                    failed.AddError(1, ex.Message);
+                    lock (printerResults)
+                    {
+                        printerResults.Add(failed);
+                    }
                 }
             });
             SingletonBaseClass<PrintingServiceLog>.Instance.Logger.Trace($"SetToPrint finished. Error Count: {printerResults.Count(c => !c.Sucess)}, Passed Count: {printerResults.Count(c => c.Sucess)}");
@@ -124,6 +144,8 @@ namespace CylaLia.LabelPrintingProxy.API.Managers.Print_Managers
                     parameters.PrinterCode = name;
                     result = c.Print(printerCode, parameters, reportfile);
                 }
+                else
+                    result.AddError(1, "Printer not found");
                 return result;
             });
         }
@@ -143,6 +165,8 @@ namespace CylaLia.LabelPrintingProxy.API.Managers.Print_Managers
                     parameters.PrinterCode = name;
                     result = c.Print(printerCode, parameters, reportfile, repParameters, connection);
                 }
+                else
+                    result.AddError(1, "Printer not found");
                 return result;
             });
         }
