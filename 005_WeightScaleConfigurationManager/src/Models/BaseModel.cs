@@ -63,7 +63,7 @@ namespace WeightScaleConfigurationManager.Models
 
             Save = new BaseCommand(CanSave, ExecSave);
 
-            _testList = SystemPrinterSettings.GetInstalledPritners();
+            _testList = SystemPrinterSettings.GetInstalledPrinters();
         }
 
         public String ConfDirectoryPath

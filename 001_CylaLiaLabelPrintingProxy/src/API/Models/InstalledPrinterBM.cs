@@ -53,9 +53,9 @@ namespace CylaLia.LabelPrintingProxy.API.Models
                     return result;
                 }
 
-                var a = System.Text.Encoding.UTF8.GetString(reportfile.ReportFile);
+                var reportPath = System.Text.Encoding.UTF8.GetString(reportfile.ReportFile);
 
-                SingletonBaseClass<PrintingServiceLog>.Instance.Logger.Trace($"Execute Driver.Print. Report file: {a}, Printer: {printercode}, FileExists {File.Exists(a)}");
+                SingletonBaseClass<PrintingServiceLog>.Instance.Logger.Trace($"Execute Driver.Print. Report file: {reportPath}, Printer: {printercode}, FileExists {File.Exists(reportPath)}");
 
                 if (parameters.RequestId == -1)
                 {
@@ -78,9 +78,9 @@ namespace CylaLia.LabelPrintingProxy.API.Models
                 return result;
             }
 
-            var a = System.Text.Encoding.UTF8.GetString(reportfile.ReportFile);
+            var reportPath = System.Text.Encoding.UTF8.GetString(reportfile.ReportFile);
 
-            SingletonBaseClass<PrintingServiceLog>.Instance.Logger.Trace($"Execute Driver.Print. SAP Report file: {a}, Printer: {printercode}, FileExists {File.Exists(a)}");
+            SingletonBaseClass<PrintingServiceLog>.Instance.Logger.Trace($"Execute Driver.Print. SAP Report file: {reportPath}, Printer: {printercode}, FileExists {File.Exists(reportPath)}");
 
             var conn = License.Data.Tools.CryptorEngine.Decrypt(connection, "", true);
 

@@ -8,7 +8,7 @@ namespace CylaLia.LabelPrintingProxy.API.Models
         /// <summary>
         /// The names of the printers installed on this machine, read as the printing manager reads them.
         /// </summary>
-        public static List<string> GetInstalledPritners()
+        public static List<string> GetInstalledPrinters()
         {
             return new SystemPrinters().InitializeSystemPrinters();
         }

@@ -20,12 +20,12 @@ namespace CylaLia.LabelPrintingProxy.API.Utilities
 
         public int NumberOfTemplatesGoingToPrint { get; set; }
 
-        public int NumberOfTemplatesPrinterSuccessfully
+        public int NumberOfTemplatesPrintedSuccessfully
         {
-            get { return NumberOfTemplatesGoingToPrint - NumberOfTemplatesNotPrinter; }
+            get { return NumberOfTemplatesGoingToPrint - NumberOfTemplatesNotPrinted; }
         }
 
-        public int NumberOfTemplatesNotPrinter { get; set; }
+        public int NumberOfTemplatesNotPrinted { get; set; }
 
         public int ProcessedTime = 0, PrintingInSeconds = 0, RequestInSeconds = 0;
 
@@ -48,7 +48,7 @@ namespace CylaLia.LabelPrintingProxy.API.Utilities
         public string LogRequest()
         {
             var dateTimeString = string.Format("{0}-{1}-{2}:{3}", DateTime.Now.Month, DateTime.Now.Day, DateTime.Now.Hour, DateTime.Now.Minute);
-            var numberOfReportsString = string.Format("{0}\\{1}", NumberOfTemplatesPrinterSuccessfully, NumberOfTemplatesNotPrinter);
+            var numberOfReportsString = string.Format("{0}\\{1}", NumberOfTemplatesPrintedSuccessfully, NumberOfTemplatesNotPrinted);
             var requestString = RequestBM.GetRequestString();
 
             return string.Format("{0};{1};{2};{3};{4};{5};{6};{7};{8}", "", RequestBM.TDT.RequestId, dateTimeString, NumberOfTemplatesGoingToPrint, ProcessedTime, numberOfReportsString, PrintingInSeconds, RequestInSeconds, requestString);

@@ -1,4 +1,6 @@
+using CylaLia.LabelPrinting.Core;
 using CylaLia.LabelPrinting.Drivers;
+using CylaLia.LabelPrintingProxy.Core;
 using CylaLia.LabelPrintingProxy.API.Models;
 using System;
 using System.Collections.Generic;
@@ -41,10 +43,10 @@ namespace CylaLia.LabelPrintingProxy.API.Managers.File_Manager
         {
             List<string> l = File.ReadAllLines(file).ToList();
             List<object> lo = new List<object>();
-            string lo1 = l[l.Count - 1];
+            string connection = l[l.Count - 1];
             l.RemoveAt(l.Count - 1);
             lo.Add(LstToKeyValue(l));
-            lo.Add(lo1);
+            lo.Add(connection);
 
             return lo;
         }
@@ -96,7 +98,7 @@ namespace CylaLia.LabelPrintingProxy.API.Managers.File_Manager
                                 // is reached only when it succeeds.
                                 if (lo.Count == 2)
                                 {
-                                    List<System.Collections.Generic.KeyValuePair<System.String, System.String>> conn = (List<System.Collections.Generic.KeyValuePair<System.String, System.String>>)lo[0];
+                                    List<KeyValuePair<string, string>> conn = (List<KeyValuePair<string, string>>)lo[0];
                                     string rap = (string)lo[1];
                                     lst.Add(new OrderPrint(repFile, runFile, rapFile, r, rn, conn, rap));
                                 }
@@ -110,7 +112,7 @@ namespace CylaLia.LabelPrintingProxy.API.Managers.File_Manager
                         }
                         catch (Exception ex)
                         {
-                            CylaLia.LabelPrinting.Core.SingletonBaseClass<CylaLia.LabelPrintingProxy.Core.PrintingServiceLog>.Instance.Logger.Error(CylaLia.LabelPrinting.Core.SingletonBaseClass<CylaLia.LabelPrintingProxy.Core.PrintingServiceLog>.Instance.PrepareStatement(ex, "Error DeSerialize"));
+                            SingletonBaseClass<PrintingServiceLog>.Instance.Logger.Error(SingletonBaseClass<PrintingServiceLog>.Instance.PrepareStatement(ex, "Error DeSerialize"));
                         }
 
                     }

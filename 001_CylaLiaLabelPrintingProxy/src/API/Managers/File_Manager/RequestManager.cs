@@ -5,7 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using CylaLia.LabelPrintingProxy.Core;
-using NLog; using CylaLia.LabelPrinting.Core; using CylaLia.LabelPrintingProxy.Core.tools;
+using NLog; using CylaLia.LabelPrintingProxy.Core.tools;
 using CylaLia.LabelPrintingProxy.API.Models;
 using CylaLia.LabelPrintingProxy.API.Utilities;
 using CylaLia.LabelPrintingProxy.API.Managers.Print_Managers;
@@ -86,7 +86,7 @@ namespace CylaLia.LabelPrintingProxy.API.Managers.File_Manager
             }
             catch (Exception ex)
             {
-                CylaLia.LabelPrintingProxy.Core.tools.SingletonBaseClass<CylaLia.LabelPrintingProxy.Core.PrintingServiceLog>.Instance.Logger.Error(CylaLia.LabelPrintingProxy.Core.tools.SingletonBaseClass<CylaLia.LabelPrintingProxy.Core.PrintingServiceLog>.Instance.PrepareStatement(ex, string.Format("Error while copying reports from {0} to {1} ", sourceDir, backupDir)));
+                SingletonBaseClass<PrintingServiceLog>.Instance.Logger.Error(SingletonBaseClass<PrintingServiceLog>.Instance.PrepareStatement(ex, string.Format("Error while copying reports from {0} to {1} ", sourceDir, backupDir)));
                 return;
             }
         }
@@ -114,7 +114,7 @@ namespace CylaLia.LabelPrintingProxy.API.Managers.File_Manager
                 }
                 catch (Exception ex)
                 {
-                    CylaLia.LabelPrintingProxy.Core.tools.SingletonBaseClass<CylaLia.LabelPrintingProxy.Core.PrintingServiceLog>.Instance.Logger.Error(Core.tools.SingletonBaseClass<CylaLia.LabelPrintingProxy.Core.PrintingServiceLog>.Instance.PrepareStatement(ex, string.Format("Error while moving reports from {0} to {1} ", AssemblyLocation, PDReports)));
+                    SingletonBaseClass<PrintingServiceLog>.Instance.Logger.Error(SingletonBaseClass<PrintingServiceLog>.Instance.PrepareStatement(ex, string.Format("Error while moving reports from {0} to {1} ", AssemblyLocation, PDReports)));
                 }
                     return PDReports;
             }
@@ -131,7 +131,7 @@ namespace CylaLia.LabelPrintingProxy.API.Managers.File_Manager
                 }
                 catch (Exception ex)
                 {
-                    CylaLia.LabelPrintingProxy.Core.tools.SingletonBaseClass<CylaLia.LabelPrintingProxy.Core.PrintingServiceLog>.Instance.Logger.Error(CylaLia.LabelPrintingProxy.Core.tools.SingletonBaseClass<CylaLia.LabelPrintingProxy.Core.PrintingServiceLog>.Instance.PrepareStatement(ex, string.Format("Error create folder reports from {0} ", PDPDF)));
+                    SingletonBaseClass<PrintingServiceLog>.Instance.Logger.Error(SingletonBaseClass<PrintingServiceLog>.Instance.PrepareStatement(ex, string.Format("Error create folder reports from {0} ", PDPDF)));
                 }
                     return PDPDF;
             }
@@ -152,7 +152,7 @@ namespace CylaLia.LabelPrintingProxy.API.Managers.File_Manager
         /// </summary>
         public RequestManager(List<Tuple<string, string, string, Dictionary<string, object>>> printerConf)
         {
-            CylaLia.LabelPrintingProxy.Core.tools.SingletonBaseClass<CylaLia.LabelPrintingProxy.Core.PrintingServiceLog>.Instance.Logger.Info("Initializing RequestManager");
+            SingletonBaseClass<PrintingServiceLog>.Instance.Logger.Info("Initializing RequestManager");
             DirectoryInfo Din = new DirectoryInfo(ConfDirectoryPathIN);
             Din.Create();
             DirectoryInfo Dout = new DirectoryInfo(ConfDirectoryPathOUT);
@@ -163,7 +163,7 @@ namespace CylaLia.LabelPrintingProxy.API.Managers.File_Manager
             PM = new PrintingManager(printerConf);
             FO = new FileOrders();
             FO.FolderIn = RequestManager.ConfDirectoryPathIN;
-            CylaLia.LabelPrintingProxy.Core.tools.SingletonBaseClass<CylaLia.LabelPrintingProxy.Core.PrintingServiceLog>.Instance.Logger.Info("RequestManager Initialized");
+            SingletonBaseClass<PrintingServiceLog>.Instance.Logger.Info("RequestManager Initialized");
         }
 
         /// <summary>
@@ -205,7 +205,7 @@ namespace CylaLia.LabelPrintingProxy.API.Managers.File_Manager
             RequestPR request;
 
             if (!RequestsQueue.TryRemove(requestid, out request))
-                CylaLia.LabelPrintingProxy.Core.tools.SingletonBaseClass<CylaLia.LabelPrintingProxy.Core.PrintingServiceLog>.Instance.Logger.Trace(CylaLia.LabelPrintingProxy.Core.tools.SingletonBaseClass<CylaLia.LabelPrintingProxy.Core.PrintingServiceLog>.Instance.PrepareTraceStatement("Error while trying to dequeue a request", "Error", -1, System.Reflection.Assembly.GetExecutingAssembly().Location, System.Reflection.MethodBase.GetCurrentMethod().Name));
+                SingletonBaseClass<PrintingServiceLog>.Instance.Logger.Trace(SingletonBaseClass<PrintingServiceLog>.Instance.PrepareTraceStatement("Error while trying to dequeue a request", "Error", -1, System.Reflection.Assembly.GetExecutingAssembly().Location, System.Reflection.MethodBase.GetCurrentMethod().Name));
         }
 
         public bool AreThereRequests
@@ -272,10 +272,10 @@ namespace CylaLia.LabelPrintingProxy.API.Managers.File_Manager
                 {
                     if (Interlocked.Read(ref threadCounter) > 100)
                     {
-                        CylaLia.LabelPrintingProxy.Core.tools.SingletonBaseClass<CylaLia.LabelPrintingProxy.Core.PrintingServiceLog>.Instance.Logger.Trace(CylaLia.LabelPrintingProxy.Core.tools.SingletonBaseClass<CylaLia.LabelPrintingProxy.Core.PrintingServiceLog>.Instance.PrepareTraceStatement("Thread count for handling requests has reached its limit. Please wait until threads become available", "Limit reached"));
+                        SingletonBaseClass<PrintingServiceLog>.Instance.Logger.Trace(SingletonBaseClass<PrintingServiceLog>.Instance.PrepareTraceStatement("Thread count for handling requests has reached its limit. Please wait until threads become available", "Limit reached"));
                         return;
                     }
-                    CylaLia.LabelPrintingProxy.Core.tools.SingletonBaseClass<CylaLia.LabelPrintingProxy.Core.PrintingServiceLog>.Instance.Logger.Trace(CylaLia.LabelPrintingProxy.Core.tools.SingletonBaseClass<CylaLia.LabelPrintingProxy.Core.PrintingServiceLog>.Instance.PrepareTraceStatement("Creating new request thread. Request ID = " + rp.RequestBM.TDT.RequestId.ToString(), "New Request Thread"));
+                    SingletonBaseClass<PrintingServiceLog>.Instance.Logger.Trace(SingletonBaseClass<PrintingServiceLog>.Instance.PrepareTraceStatement("Creating new request thread. Request ID = " + rp.RequestBM.TDT.RequestId.ToString(), "New Request Thread"));
                     CreateWorkerThread(rp);
                 }
                 catch (Exception ex)
@@ -283,7 +283,7 @@ namespace CylaLia.LabelPrintingProxy.API.Managers.File_Manager
                     // Marks the request done, so a failure here does not leave it Awaiting and
                     // picked again on every poll.
                     rp.JobWellDone();
-                    CylaLia.LabelPrintingProxy.Core.tools.SingletonBaseClass<CylaLia.LabelPrintingProxy.Core.PrintingServiceLog>.Instance.Logger.Error(CylaLia.LabelPrintingProxy.Core.tools.SingletonBaseClass<CylaLia.LabelPrintingProxy.Core.PrintingServiceLog>.Instance.PrepareStatement(ex, "Error while processing request"));
+                    SingletonBaseClass<PrintingServiceLog>.Instance.Logger.Error(SingletonBaseClass<PrintingServiceLog>.Instance.PrepareStatement(ex, "Error while processing request"));
                 }
             }
         }
@@ -295,14 +295,12 @@ namespace CylaLia.LabelPrintingProxy.API.Managers.File_Manager
             {
                 if (lockholder.LockSuccessful)
                 {
-                    long processrequeststarted = 0;
                     // The worker prints the valid results, counts the failed ones, and always
                     // moves the files and retires the request in the finally block.
                     Thread t = new Thread(() =>
                     {
-                        processrequeststarted = request.timer.ElapsedMilliseconds / 1000;
-                        Stopwatch timerr = new Stopwatch();
-                        timerr.Start();
+                        Stopwatch processTimer = new Stopwatch();
+                        processTimer.Start();
                         
                         IList<LabelPrinting.Drivers.PrintResult> response = new List<LabelPrinting.Drivers.PrintResult>();
                         // Results flagged with Error are never sent to a printer.
@@ -314,29 +312,27 @@ namespace CylaLia.LabelPrintingProxy.API.Managers.File_Manager
                         {
                             if (toBePrinted.Count > 0)
                             {
-                                Stopwatch timerr2 = new Stopwatch();
-                                timerr2.Start();
-                                //This stopwatch is used just to test how long does it take to communicate with eternal programm(m.e. printer server).
+                                Stopwatch printTimer = new Stopwatch();
+                                printTimer.Start();
+                                //This stopwatch is used just to test how long does it take to communicate with external programs (e.g. printer server).
                                 response = PM.SetToPrint(toBePrinted);
-                                timerr2.Stop();
-                                request.PrintingInSeconds = (int)timerr2.ElapsedMilliseconds / 1000;
+                                printTimer.Stop();
+                                request.PrintingInSeconds = (int)printTimer.ElapsedMilliseconds / 1000;
 
                                 foreach (var item in response)
                                     if (!item.Sucess)
-                                        request.NumberOfTemplatesNotPrinter++;
+                                        request.NumberOfTemplatesNotPrinted++;
                             }
-
-                            LabelPrinting.Drivers.PrintResult result = response.LastOrDefault(c => c.Sucess == false);
                         }
                         catch (Exception ex)
                         {
-                            CylaLia.LabelPrintingProxy.Core.tools.SingletonBaseClass<CylaLia.LabelPrintingProxy.Core.PrintingServiceLog>.Instance.Logger.Error(CylaLia.LabelPrintingProxy.Core.tools.SingletonBaseClass<CylaLia.LabelPrintingProxy.Core.PrintingServiceLog>.Instance.PrepareStatement(ex, "Error @Processing Request"));
+                            SingletonBaseClass<PrintingServiceLog>.Instance.Logger.Error(SingletonBaseClass<PrintingServiceLog>.Instance.PrepareStatement(ex, "Error @Processing Request"));
                         }
                         finally
                         {
                             MoveFilesToOut(request);
-                            timerr.Stop();
-                            request.ProcessedTime = (int)timerr.ElapsedMilliseconds / 1000;
+                            processTimer.Stop();
+                            request.ProcessedTime = (int)processTimer.ElapsedMilliseconds / 1000;
                             ThreadFinished(request);
                         }
                     }
@@ -383,7 +379,7 @@ namespace CylaLia.LabelPrintingProxy.API.Managers.File_Manager
             }
             catch (Exception ex)
             {
-                CylaLia.LabelPrintingProxy.Core.tools.SingletonBaseClass<CylaLia.LabelPrintingProxy.Core.PrintingServiceLog>.Instance.Logger.Error(CylaLia.LabelPrintingProxy.Core.tools.SingletonBaseClass<CylaLia.LabelPrintingProxy.Core.PrintingServiceLog>.Instance.PrepareStatement(ex, "Error Moving file to OUT"));
+                SingletonBaseClass<PrintingServiceLog>.Instance.Logger.Error(SingletonBaseClass<PrintingServiceLog>.Instance.PrepareStatement(ex, "Error Moving file to OUT"));
             }
         }
 
@@ -403,7 +399,7 @@ namespace CylaLia.LabelPrintingProxy.API.Managers.File_Manager
             }
             catch (Exception ex)
             {
-                CylaLia.LabelPrintingProxy.Core.tools.SingletonBaseClass<CylaLia.LabelPrintingProxy.Core.PrintingServiceLog>.Instance.Logger.Error(CylaLia.LabelPrintingProxy.Core.tools.SingletonBaseClass<CylaLia.LabelPrintingProxy.Core.PrintingServiceLog>.Instance.PrepareStatement(ex, "Error Deleting file from OUT"));
+                SingletonBaseClass<PrintingServiceLog>.Instance.Logger.Error(SingletonBaseClass<PrintingServiceLog>.Instance.PrepareStatement(ex, "Error Deleting file from OUT"));
             }
         }
         /// <summary>
@@ -414,8 +410,8 @@ namespace CylaLia.LabelPrintingProxy.API.Managers.File_Manager
         {
             long reqid = request.RequestBM.TDT.RequestId;
             request.JobWellDone();
-            CylaLia.LabelPrintingProxy.Core.tools.SingletonBaseClass<CylaLia.LabelPrintingProxy.Core.PrintingServiceLog>.Instance.Logger.Trace(string.Format("Request {0} has finished. Thread: {1} Time: {2}", reqid, request.Thread.Name, request.timer.Elapsed));
-            CylaLia.LabelPrintingProxy.Core.tools.SingletonBaseClass<CylaLia.LabelPrintingProxy.Core.PrintingServiceLog>.Instance.RequestTimer.Info(request.LogRequest());
+            SingletonBaseClass<PrintingServiceLog>.Instance.Logger.Trace(string.Format("Request {0} has finished. Thread: {1} Time: {2}", reqid, request.Thread.Name, request.timer.Elapsed));
+            SingletonBaseClass<PrintingServiceLog>.Instance.RequestTimer.Info(request.LogRequest());
             RemoveRequest(reqid);
             Interlocked.Decrement(ref threadCounter);
         }
