@@ -121,13 +121,11 @@ namespace Cylalia.WeightScale
             var constructorInfo = item.GetConstructor(new Type[] { });
             try
             {
-                var weightScaleObject = constructorInfo.Invoke(new object[] { });
+                WeightScale weightScale = (WeightScale)constructorInfo.Invoke(new object[] { });
+                weightScale.WeightScaleInfoAttribute = attributes[0] as WeightScaleInfoAttribute;
+                weightScale.WeightScaleInfo = new WeightScaleInfo();
 
-                WeightScale desc = (WeightScale)weightScaleObject;
-                desc.WeightScaleInfoAttribute = attributes[0] as WeightScaleInfoAttribute;
-                desc.WeightScaleInfo = new WeightScaleInfo();
-
-                return desc;
+                return weightScale;
             }
             catch (Exception ex)
             {
@@ -148,14 +146,13 @@ namespace Cylalia.WeightScale
                 List<Assembly> loadedAssembly = GetWeightScaleAssembleys();
                 foreach (Assembly pluginAssembly in loadedAssembly)
                 {
-                    List<WeightScale> itemsOfesAssemblys = GetControlers(pluginAssembly);
-                    result.AddRange(itemsOfesAssemblys);
+                    result.AddRange(GetControlers(pluginAssembly));
                 }
                 return result;
             }
             catch (Exception ex)
             {
-                logger.Log(LogLevel.Error, string.Format("Get All Controlers Failse "), ex);
+                logger.Log(LogLevel.Error, "Get All Controlers Failse ", ex);
 
                 return new List<WeightScale>();
             }

@@ -53,8 +53,7 @@ namespace Cylalia.WeightScale
             //first initialization
             if (SelectedWeightScale == null && IsWeightScaleExist(uniqueID))
             {
-                WeightScale tempWeightScale = GetWeightScale(uniqueID);
-                SelectedWeightScale = tempWeightScale;
+                SelectedWeightScale = GetWeightScale(uniqueID);
                 SelectedWeightScale.ChangeSettings(settings);
                 InitScaleEvent();
             }
