@@ -273,7 +273,7 @@ namespace WeightScaleConfigurationManager.Models
             }
         }
 
-        #region Eg1
+        #region Remove
 
         private bool CanRemove(object o)
         {
@@ -389,7 +389,7 @@ namespace WeightScaleConfigurationManager.Models
                     model.ScaleSettings = settings;
                     model.SelectedScaleModel = SelectedWeightScale;
                 }
-                WeightScaleConfigurationManager.Forms.TestDriverForm form = new TestDriverForm();
+                TestDriverForm form = new TestDriverForm();
 
                 form.DataContext = model;
                 form.ShowDialog();
@@ -518,25 +518,22 @@ namespace WeightScaleConfigurationManager.Models
 
                 };
 
-                PrintResult result;
                 var availableDriverProps = driver.DriverSettings;
 
                 List<IDriverProperty> drvSet = new List<IDriverProperty>();
                 foreach (IDriverProperty drv in availableDriverProps)
                 {
-                    // pprop is the same object as drv, so the saved values are written into the
-                    // driver's own settings.
-                    var pprop = drv;
+                    // The saved values are written into the driver's own settings.
                     var ap = SelectedPrinter.parameters.Where(x => x.Name.Equals(drv.ParameterName)).FirstOrDefault();
 
                     if (ap != null)
                     {
-                        pprop.ItemSourceValue = ap.Value;
+                        drv.ItemSourceValue = ap.Value;
                         // Caught per property, so one rejected value shows a message and the
                         // remaining properties are still filled.
                         try
                         {
-                            pprop.Value = ap.Value;
+                            drv.Value = ap.Value;
                         }
                         catch (Exception ex)
                         {
@@ -546,14 +543,14 @@ namespace WeightScaleConfigurationManager.Models
                     }
 
                     // Properties with no saved parameter are passed with the driver's values.
-                    drvSet.Add(pprop);
+                    drvSet.Add(drv);
                 }
 
                 // A missing "PhysicalName" parameter throws here and is reported by the catch
                 // below.
                 par.PrinterCode = SelectedPrinter.parameters.Where(q => q.Name.Equals("PhysicalName")).FirstOrDefault().Value;
 
-                result = installedPrinter.Print(localizationName, par, rp, drvSet);
+                installedPrinter.Print(localizationName, par, rp, drvSet);
             }
             catch (Exception ex)
             {
